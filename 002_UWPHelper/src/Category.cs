@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace UWPHelper
+{
+    public class Category
+    {
+        public string Title { get; set; }
+        public List<Appliction> Applications { get; set; }
+    }
+}
