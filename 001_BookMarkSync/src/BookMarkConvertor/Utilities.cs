@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Log = BookMarkSync.Log;
+using Log = UWPHelper;
 using Constant = BookMarkSync.Constant;
 using Models = BookMarkSync.Models;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using BookMarkSync.Log;
+using UWPHelper;
 
 namespace BookMarkSync.Helper
 {

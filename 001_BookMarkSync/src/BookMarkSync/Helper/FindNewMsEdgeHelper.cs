@@ -2,7 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 
-using BookMarkSync.Log;
+using UWPHelper;
+using Log = UWPHelper;
 
 namespace BookMarkSync.Helper
 {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Security.AccessControl;
-using BookMarkSync.Log;
+using UWPHelper;
 using BookMarkSync.Node;
 using Microsoft.Win32;
 

@@ -1,6 +1,6 @@
 using System;
 using BookMarkSync.Helper;
-using BookMarkSync.Log;
+using UWPHelper;
 using GalaSoft.MvvmLight.Command;
 using BookMarkSync.PresenterFramework;
 using BookMarkSync.ViewModel;
