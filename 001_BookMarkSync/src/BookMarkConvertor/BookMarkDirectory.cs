@@ -22,15 +22,25 @@ namespace BookMarkConvertor
         [JsonIgnore]
         public DateTime DateAdded
         {
-            get { return DateTime.FromFileTimeUtc(long.Parse(dateAdded) * 10); }
-            set { dateAdded = (value.ToFileTimeUtc() / 10).ToString(); }
+            get { return FromChromiumTime(dateAdded); }
+            set { dateAdded = ToChromiumTime(value); }
         }
 
         [JsonIgnore]
         public DateTime DateModified
         {
-            get { return DateTime.FromFileTimeUtc(long.Parse(dateModified) * 10); }
-            set { dateModified = (value.ToFileTimeUtc() / 10).ToString(); }
+            get { return FromChromiumTime(dateModified); }
+            set { dateModified = ToChromiumTime(value); }
+        }
+
+        private static DateTime FromChromiumTime(string time)
+        {
+            return DateTime.FromFileTimeUtc(long.Parse(time) * 10);
+        }
+
+        private static string ToChromiumTime(DateTime time)
+        {
+            return (time.ToFileTimeUtc() / 10).ToString();
         }
 
         public override BookMarkType Type
