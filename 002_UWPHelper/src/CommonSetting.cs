@@ -776,7 +776,7 @@ namespace UWPHelper
                 itemApp = FindAppItemWithTitle(title, out categoryItem);
                 if (itemApp != null)
                 {
-                    int result = 0;
+                    int result = (int)ErrorCode.UNKNOWN;
                     try
                     {
                         bool isRunas = false;
@@ -800,8 +800,8 @@ namespace UWPHelper
                     }
                     finally
                     {
-                        // This runs even when Apply throws. result then stays 0, so the item is
-                        // recorded as a success.
+                        // This runs even when Apply throws. result then stays UNKNOWN, so the item
+                        // is recorded as failed.
                         appSettingMsg = this.ApplyOccasionDispatcher(itemApp, result, categoryItem);
                         // 终止符 no matter true or false, notice HelpWin.
                         this.UpdateUI(title, callback);
