@@ -101,14 +101,15 @@ namespace BookMarkSync.Tests
         }
 
         [Fact]
-        public void NewIdsStartAboveTheHighestEdgeId()
+        public void NewIdsStartAboveTheHighestEdgeIdAndReachIntoNewFolders()
         {
             WriteEdge(Tree(Folder(1, "bar"), Folder(2, "other", Folder(40, "Deep", Url(57, "Old", "https://old.example/"))), Folder(3, "synced")));
 
-            JObject merged = Sync(Tree(Folder(1, "bar", Url(2, "A", "https://a.example/")), Folder(2, "other", Url(3, "B", "https://b.example/")), Folder(3, "synced")));
+            JObject merged = Sync(Tree(Folder(1, "bar", Url(2, "A", "https://a.example/")), Folder(2, "other", Url(3, "B", "https://b.example/")),
+                Folder(3, "synced", Folder(4, "New", Url(57, "C", "https://c.example/"), Folder(40, "Sub", Url(5, "D", "https://d.example/"))))));
 
-            string[] ids = { (string)merged["roots"]["bookmark_bar"]["children"][0]["id"], (string)merged["roots"]["other"]["children"][1]["id"] };
-            Assert.Equal(new[] { "58", "59" }, ids.OrderBy(id => id));
+            string[] ids = merged.SelectTokens("$..id").Select(id => (string)id).Except(new[] { "1", "2", "3", "40", "57" }).ToArray();
+            Assert.Equal(new[] { "58", "59", "60", "61", "62", "63" }, ids.OrderBy(id => id));
         }
 
         [Fact]

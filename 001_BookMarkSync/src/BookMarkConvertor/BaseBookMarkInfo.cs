@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -48,7 +49,7 @@ namespace BookMarkConvertor
         /// </summary>
         public static string GetTypeName(BookMarkType type)
         {
-            return typeof(BookMarkType).GetField(type.ToString()).GetCustomAttribute<JsonPropertyAttribute>().PropertyName;
+            return typeof(BookMarkType).GetField(type.ToString()).GetCustomAttribute<EnumMemberAttribute>().Value;
         }
     }
 

@@ -1,4 +1,4 @@
-using Newtonsoft.Json;
+using System.Runtime.Serialization;
 
 namespace BookMarkConvertor
 {
@@ -9,10 +9,10 @@ namespace BookMarkConvertor
         /// </summary>
         Unknown,
         
-        [JsonProperty(PropertyName = "url")]
+        [EnumMember(Value = "url")]
         URL,
         
-        [JsonProperty(PropertyName = "folder")]
+        [EnumMember(Value = "folder")]
         Folder
     }
 }

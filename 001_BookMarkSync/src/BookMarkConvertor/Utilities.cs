@@ -99,6 +99,18 @@ namespace BookMarkConvertor
         }
 
         /// <summary>
+        /// Gives every item under the folder, at any depth, a fresh ID from the counter.
+        /// </summary>
+        private static void RenewChildIDs(BookMarkDirectory dir, IDCounter counter)
+        {
+            foreach (BaseBookMarkInfo child in dir.Children)
+            {
+                child.ID = counter.SelfIncrease();
+                if (child.Type == BookMarkType.Folder) RenewChildIDs((BookMarkDirectory)child, counter);
+            }
+        }
+
+        /// <summary>
         /// Runs on the thread pool and returns true only when the merged file was written. A
         /// missing preset file or Edge profile folder stops it before anything is read.
         /// </summary>
@@ -251,9 +263,10 @@ namespace BookMarkConvertor
                     }
                     else
                     {
-                        // A new folder gets a fresh ID, and the current time as both its added and
-                        // modified dates.
+                        // A new folder gets a fresh ID, as does everything in it, and the current
+                        // time as both its added and modified dates.
                         dir.ID = counter.SelfIncrease();
+                        RenewChildIDs(dir, counter);
 
                         dir.DateModified = DateTime.Now;
                         dir.DateAdded = DateTime.Now;

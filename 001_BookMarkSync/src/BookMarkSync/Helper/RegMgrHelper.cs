@@ -67,25 +67,27 @@ namespace BookMarkSync.Helper
             SetRootKey(root);
             
             // 目的のサブキー開く
-            RegistryKey queryKey = rootKey.OpenSubKey(subKey);
-            // A missing subkey and a missing value throw different exceptions, so callers can tell
-            // the two cases apart.
-            if (queryKey == null)
+            using (RegistryKey queryKey = rootKey.OpenSubKey(subKey))
             {
-                throw new ExceptionKeyNotFound();
-            }
+                // A missing subkey and a missing value throw different exceptions, so callers can tell
+                // the two cases apart.
+                if (queryKey == null)
+                {
+                    throw new ExceptionKeyNotFound();
+                }
 
-            //  キー値とレジストリ型取得
-            object value = queryKey.GetValue(valueName);
-            // GetValue returns a REG_DWORD as int, so a value at or above 0x80000000 comes back
-            // negative and Convert.ToUInt32 throws OverflowException. A REG_SZ such as "1" also
-            // converts.
-            if (value == null)
-            {
-                throw new ExceptionValueNotFound();
+                //  キー値とレジストリ型取得
+                object value = queryKey.GetValue(valueName);
+                // GetValue returns a REG_DWORD as int, so a value at or above 0x80000000 comes back
+                // negative and Convert.ToUInt32 throws OverflowException. A REG_SZ such as "1" also
+                // converts.
+                if (value == null)
+                {
+                    throw new ExceptionValueNotFound();
+                }
+                // 数値に変換
+                return Convert.ToUInt32(queryKey.GetValue(valueName));
             }
-            // 数値に変換
-            return Convert.ToUInt32(queryKey.GetValue(valueName));
         }
 
         /// <summary>
@@ -101,24 +103,26 @@ namespace BookMarkSync.Helper
             SetRootKey(root);
 
             // 目的のサブキー開く
-            RegistryKey queryKey = rootKey.OpenSubKey(subKey,
+            using (RegistryKey queryKey = rootKey.OpenSubKey(subKey,
                     RegistryKeyPermissionCheck.ReadSubTree,
-                    RegistryRights.QueryValues);
-            // Opened with only QueryValues rights, so reading needs no write access to the key.
-            if (queryKey == null)
+                    RegistryRights.QueryValues))
             {
-                throw new ExceptionKeyNotFound();
-            }
+                // Opened with only QueryValues rights, so reading needs no write access to the key.
+                if (queryKey == null)
+                {
+                    throw new ExceptionKeyNotFound();
+                }
 
-            //  キー値とレジストリ型取得
-            object value = queryKey.GetValue(valueName);
-            if (value == null)
-            {
-                throw new ExceptionValueNotFound();
-            }
+                //  キー値とレジストリ型取得
+                object value = queryKey.GetValue(valueName);
+                if (value == null)
+                {
+                    throw new ExceptionValueNotFound();
+                }
 
-            // 文字列に変換
-            return queryKey.GetValue(valueName).ToString();
+                // 文字列に変換
+                return queryKey.GetValue(valueName).ToString();
+            }
         }
 
         /// <summary>
@@ -132,51 +136,61 @@ namespace BookMarkSync.Helper
 
             // 目的のサブキー開く
             RegistryKey queryKey = rootKey.OpenSubKey(registry.Path, true);
+            RegistryKey createdKey = null;
             // A missing subkey is created and then reopened writable. If it still cannot be
             // opened, nothing is written and only a log line records it, with no exception.
             if (queryKey == null)
             {
                 // なかったら作成
-                if (rootKey.CreateSubKey(registry.Path) != null)
+                createdKey = rootKey.CreateSubKey(registry.Path);
+                if (createdKey != null)
                 {
                     // 作成できていれば取得しなおし
                     queryKey = rootKey.OpenSubKey(registry.Path, true);
                 }
             }
 
-            // 型チェック
-            RegistryValueKind kind = RegistryValueKind.None;
-            object setValue = null;
+            try
+            {
+                // 型チェック
+                RegistryValueKind kind = RegistryValueKind.None;
+                object setValue = null;
 
-            // Type is matched case-insensitively, and only REG_DWORD and REG_SZ are accepted. For
-            // REG_DWORD, Data must parse as an unsigned 32-bit number, e.g. "1" becomes 1.
-            if ("REG_DWORD" == registry.Type.ToUpper())
-            {
-                setValue = Convert.ToUInt32(registry.Data);
-                kind = RegistryValueKind.DWord;
-            }
-            if ("REG_SZ" == registry.Type.ToUpper())
-            {
-                setValue = registry.Data;
-                kind = RegistryValueKind.String;
-            }
+                // Type is matched case-insensitively, and only REG_DWORD and REG_SZ are accepted. For
+                // REG_DWORD, Data must parse as an unsigned 32-bit number, e.g. "1" becomes 1.
+                if ("REG_DWORD" == registry.Type.ToUpper())
+                {
+                    setValue = Convert.ToUInt32(registry.Data);
+                    kind = RegistryValueKind.DWord;
+                }
+                if ("REG_SZ" == registry.Type.ToUpper())
+                {
+                    setValue = registry.Data;
+                    kind = RegistryValueKind.String;
+                }
 
-            // 未知の型だったら例外
-            if (RegistryValueKind.None == kind)
-            {
-                // This is thrown after the subkey step above, so an unknown type can still leave a
-                // newly created empty subkey behind.
-                throw new ExceptionInvalidKeyType();
-            }
+                // 未知の型だったら例外
+                if (RegistryValueKind.None == kind)
+                {
+                    // This is thrown after the subkey step above, so an unknown type can still leave a
+                    // newly created empty subkey behind.
+                    throw new ExceptionInvalidKeyType();
+                }
 
-            if (null != queryKey)
-            {
-                // 値セット
-                queryKey.SetValue(registry.ValueName, setValue, kind);
+                if (null != queryKey)
+                {
+                    // 値セット
+                    queryKey.SetValue(registry.ValueName, setValue, kind);
+                }
+                else
+                {
+                    LogFile.WriteLog("queryKey is null in SetValue", "SetValue");
+                }
             }
-            else
+            finally
             {
-                LogFile.WriteLog("queryKey is null in SetValue", "SetValue");
+                queryKey?.Close();
+                createdKey?.Close();
             }
         }
 
@@ -190,23 +204,25 @@ namespace BookMarkSync.Helper
             SetRootKey(registry.RootKey);
 
             // 目的のサブキー開く
-            RegistryKey queryKey = rootKey.OpenSubKey(registry.Path, true);
-            // Deleting a key or value that is absent throws, so deleting the same value twice is
-            // not a no-op.
-            if (queryKey == null)
+            using (RegistryKey queryKey = rootKey.OpenSubKey(registry.Path, true))
             {
-                throw new ExceptionKeyNotFound();
-            }
+                // Deleting a key or value that is absent throws, so deleting the same value twice is
+                // not a no-op.
+                if (queryKey == null)
+                {
+                    throw new ExceptionKeyNotFound();
+                }
 
-            //  キー値とレジストリ型取得
-            object value = queryKey.GetValue(registry.ValueName);
-            if (value == null)
-            {
-                throw new ExceptionValueNotFound();
-            }
+                //  キー値とレジストリ型取得
+                object value = queryKey.GetValue(registry.ValueName);
+                if (value == null)
+                {
+                    throw new ExceptionValueNotFound();
+                }
 
-            // キー削除
-            queryKey.DeleteValue(registry.ValueName);
+                // キー削除
+                queryKey.DeleteValue(registry.ValueName);
+            }
         }
 
         /// <summary>
@@ -291,9 +307,12 @@ namespace BookMarkSync.Helper
             if (SetRootKey(root))
             {
                 // キーを開く
-                if (rootKey.OpenSubKey(path) != null)
+                using (RegistryKey key = rootKey.OpenSubKey(path))
                 {
-                    return true;
+                    if (key != null)
+                    {
+                        return true;
+                    }
                 }
                 return false;
             }
