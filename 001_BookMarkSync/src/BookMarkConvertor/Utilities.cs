@@ -83,14 +83,14 @@ namespace BookMarkConvertor
         /// directory counts as 1. Folder-typed children must be BookMarkDirectory or the cast
         /// throws.
         /// </summary>
-        public static uint GetMaxID(BookMarkDirectory bbmi)
+        public static uint GetMaxID(BookMarkDirectory dir)
         {
-            if (bbmi == null) return 1;
+            if (dir == null) return 1;
 
-            uint pMax = bbmi.ID;
-            if (bbmi.Children == null || bbmi.Children.Count == 0) return pMax;
+            uint pMax = dir.ID;
+            if (dir.Children == null || dir.Children.Count == 0) return pMax;
 
-            foreach (BaseBookMarkInfo obj in bbmi.Children)
+            foreach (BaseBookMarkInfo obj in dir.Children)
             {
                 if (obj.Type == BookMarkType.Folder) pMax = Math.Max(pMax, GetMaxID((BookMarkDirectory)obj));
                 else pMax = Math.Max(pMax, obj.ID);
@@ -315,10 +315,10 @@ namespace BookMarkConvertor
         {
             const string BAR_FUNCTION_NAME = "CompareBookMarkDirectoryOfBar";
 
-            string dirpath = String.Format("{0}\\{1}", EdgeBookMarkPath, EdgeBookMarkName);
+            string bookmarkFilePath = String.Format("{0}\\{1}", EdgeBookMarkPath, EdgeBookMarkName);
             // A missing Bookmarks file is the only case in which preinstalled shortcuts are
             // filtered out.
-            bool isExist = System.IO.File.Exists(dirpath);
+            bool isExist = System.IO.File.Exists(bookmarkFilePath);
             Log.LogFile.WriteLog(String.Format("CompareBookMarkDirectoryOfBar Bookmark file exist: {0}", isExist), BAR_FUNCTION_NAME);            
 
             // directoryはDictionaryにして構成する

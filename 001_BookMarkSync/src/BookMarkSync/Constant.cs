@@ -16,7 +16,7 @@ namespace BookMarkSync
         /// <summary>
         /// Seconds between two checks that the first-setting program still runs.
         /// </summary>
-        public const int CHECK_FISTSETTING_INTERVAL_TIME = 1;
+        public const int CHECK_FIRSTSETTING_INTERVAL_TIME = 1;
 
         /// <summary>
         /// Three URLs of one Amazon bookmark: any of them in Edge stands for the others.

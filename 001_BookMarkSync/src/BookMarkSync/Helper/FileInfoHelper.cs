@@ -85,10 +85,7 @@ namespace BookMarkSync.Helper
             // Only ticks are compared, so the Kind of date is ignored and it must already be UTC.
             // 10000 ticks make one millisecond; e.g. 1970-01-02 00:00 gives "86400000". Integer
             // division drops sub-millisecond parts, and dates before 1970 give a negative number.
-            long dateTick = date.Ticks;
-            DateTime definedDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            long tick_from1970 = definedDate.Ticks;
-            return ((dateTick - tick_from1970) / 10000).ToString();
+            return ((date.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, 0).Ticks) / TimeSpan.TicksPerMillisecond).ToString();
         }
 
     }

@@ -86,7 +86,7 @@ namespace BookMarkSync.Helper
                     throw new ExceptionValueNotFound();
                 }
                 // 数値に変換
-                return Convert.ToUInt32(queryKey.GetValue(valueName));
+                return Convert.ToUInt32(value);
             }
         }
 
@@ -121,7 +121,7 @@ namespace BookMarkSync.Helper
                 }
 
                 // 文字列に変換
-                return queryKey.GetValue(valueName).ToString();
+                return value.ToString();
             }
         }
 

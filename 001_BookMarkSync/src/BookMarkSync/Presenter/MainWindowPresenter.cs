@@ -37,8 +37,8 @@ namespace BookMarkSync.Presenter
         public void GetMsgWindow()
         {
             LogFile.WriteLog(nameof(GetMsgWindow), nameof(GetMsgWindow));
-            // Set before the helper takes the window, so a later exit reports 2 unless reset.
-            Environment.ExitCode = 2;
+            // Set before the helper takes the window, so a later exit reports NOTDONE unless reset.
+            Environment.ExitCode = (int)ExitCode.NOTDONE;
             FindFirstSettingHelper.Instance
                 .SetParent(this.View);
             CheckFirstSetting();
@@ -54,7 +54,7 @@ namespace BookMarkSync.Presenter
                 _checkFirstSettingTimer.Tick
                     += _checkFirstSettingTimer_Tick;
                 _checkFirstSettingTimer.Interval =
-                    TimeSpan.FromSeconds(Constant.CHECK_FISTSETTING_INTERVAL_TIME);
+                    TimeSpan.FromSeconds(Constant.CHECK_FIRSTSETTING_INTERVAL_TIME);
                 _checkFirstSettingTimer.Start();
             }
         }

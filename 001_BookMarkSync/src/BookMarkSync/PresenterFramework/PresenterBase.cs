@@ -51,7 +51,7 @@ namespace BookMarkSync.PresenterFramework
 
         public FrameworkElement GetView()
         {
-            return View as FrameworkElement;
+            return View;
         }
     }
 }
