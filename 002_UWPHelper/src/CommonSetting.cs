@@ -128,16 +128,16 @@ namespace UWPHelper
                 Win32API.PostMessage(hWnd, 274, (IntPtr)61728, IntPtr.Zero);
             }
             // カレントスレッドのスレッドＩＤを取得する
-            IntPtr x = Win32API.GetForegroundWindow();
-            uint y0 = Win32API.GetCurrentThreadId();
+            IntPtr foregroundWindow = Win32API.GetForegroundWindow();
+            uint currentThreadId = Win32API.GetCurrentThreadId();
 
-            uint y1 = 0;
-            // y1 is the thread that owns the current foreground window. Joining its input queue
-            // lets this thread's SetForegroundWindow succeed.
-            Win32API.GetWindowThreadProcessId(x, out y1);
+            uint foregroundProcessId = 0;
+            // The out value is the ID of the process that owns the foreground window, and it is
+            // what AttachThreadInput is given below as the thread to join.
+            Win32API.GetWindowThreadProcessId(foregroundWindow, out foregroundProcessId);
             // Every path after this reaches the detach at the end; an early return added in
             // between would leave the two input queues joined.
-            Win32API.AttachThreadInput(y0, y1, true);
+            Win32API.AttachThreadInput(currentThreadId, foregroundProcessId, true);
             // 窓前置化、これで取れない場合
             if (!Win32API.SetForegroundWindow(hWnd))
             {
@@ -147,7 +147,7 @@ namespace UWPHelper
                 Win32API.SetWindowPos(hWnd, HWND_NOTOPMOST, 0, 0, 0, 0, Win32API.SetWindowPosFlags.SWP_NOSIZE | Win32API.SetWindowPosFlags.SWP_NOMOVE | Win32API.SetWindowPosFlags.SWP_NOACTIVATE);
             }
             // AttachThreadInput 自由に
-            Win32API.AttachThreadInput(y0, y1, false);
+            Win32API.AttachThreadInput(currentThreadId, foregroundProcessId, false);
         }
                 
         /// <summary>
@@ -294,13 +294,13 @@ namespace UWPHelper
                 // 原始OOBE档拷贝到Mydocument中
                 CopyOobeFileToDocuments(UWPInterface.GetInstance().constant.SysOOBEFilePath);
                 // 获取OOBE的UserChoices档，并读取
-                string userCustumZipFilePath = GetLocalOobeFilePath();
-                if (File.Exists(userCustumZipFilePath))
+                string localOobeFilePath = GetLocalOobeFilePath();
+                if (File.Exists(localOobeFilePath))
                 {
                     // 读取OOBE值，为了判断MCAFFE 是否勾选
-                    CheckBoxInfo itemData = GetOobeSettingData(userCustumZipFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber2);
+                    CheckBoxInfo itemData = GetOobeSettingData(localOobeFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber2);
                     // 删除Document 中的备份OOBE档
-                    DeleteOobeFileFromDocuments(userCustumZipFilePath);
+                    DeleteOobeFileFromDocuments(localOobeFilePath);
                     // Only an explicit TRUE counts. A missing, unreadable or unrecognised value
                     // returns false.
                     if (itemData != null && GetRcdSettingMode(itemData) == OOBEChoicesState.SILENT_MODE)
@@ -328,11 +328,11 @@ namespace UWPHelper
                 if (CopyOobeFileToDocuments(UWPInterface.GetInstance().constant.SysOOBEFilePath))
                 {
                     // 获取OOBE的UserChoices档，并读取
-                    string userCustumZipFilePath = GetLocalOobeFilePath();
+                    string localOobeFilePath = GetLocalOobeFilePath();
                     // 读取OOBE值，为了判断MCAFFE 是否勾选
-                    CheckBoxInfo itemData = GetOobeSettingData(userCustumZipFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber);
+                    CheckBoxInfo itemData = GetOobeSettingData(localOobeFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber);
                     // 删除Document 中的备份OOBE档
-                    DeleteOobeFileFromDocuments(userCustumZipFilePath);
+                    DeleteOobeFileFromDocuments(localOobeFilePath);
                     if (itemData != null && GetRcdSettingMode(itemData) == OOBEChoicesState.SILENT_MODE)
                     {
                         mode = false;
@@ -513,7 +513,7 @@ namespace UWPHelper
             {
                 if (categoryItem.Title.Equals(categoryTitle))
                 {
-                    int unofinishedCount = 0;
+                    int configuredCount = 0;
                     // Applications must not be null for a matching title.
                     foreach (Appliction itemApp in categoryItem.Applications)
                     {
@@ -522,11 +522,11 @@ namespace UWPHelper
                         // every item in the category succeeded.
                         if (!itemApp.SettingStatus)
                         {
-                            unofinishedCount++;
+                            configuredCount++;
                         }
                     }
                     // An empty category gives 0 == 0, so it counts as all configured.
-                    if (unofinishedCount == categoryItem.Applications.Count)
+                    if (configuredCount == categoryItem.Applications.Count)
                     {
                         isAllConfigured = true;
                     }
@@ -618,11 +618,11 @@ namespace UWPHelper
                 LogFile.WriteLog("CopyOobeFileToDocuments");
 
                 // OOBE処理作成したファイルを読み込んでください
-                string sysOOBEFilePath = GetLocalOobeFilePath();
+                string localOobeFilePath = GetLocalOobeFilePath();
                 // 取读OOBE内容
-                CheckBoxInfo itemData = GetOobeSettingData(sysOOBEFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber);
+                CheckBoxInfo itemData = GetOobeSettingData(localOobeFilePath, UWPInterface.GetInstance().constant.OobeRcdSettingCheckboxNumber);
                 // OOBEファイルを削除してください
-                DeleteOobeFileFromDocuments(sysOOBEFilePath);
+                DeleteOobeFileFromDocuments(localOobeFilePath);
                 if (itemData != null)
                 {
                     modeState = GetRcdSettingMode(itemData);
@@ -651,8 +651,8 @@ namespace UWPHelper
                             // Sorted by RunOrder; OrderBy is stable, so equal values keep their
                             // file order. Status is written back to the original list via
                             // SetSettingStatus.
-                            List<Appliction> tempAppliactions = category.Applications.OrderBy(tempApp => tempApp.RunOrder).ToList();
-                            foreach (Appliction itemApp in tempAppliactions)
+                            List<Appliction> sortedApplications = category.Applications.OrderBy(tempApp => tempApp.RunOrder).ToList();
+                            foreach (Appliction itemApp in sortedApplications)
                             {
                                 // Edge-opened items need the network. While offline they are
                                 // skipped with no status change, so they stay as loaded.
@@ -877,17 +877,17 @@ namespace UWPHelper
         /// </summary>
         /// <param name="applications">アプリケーション</param>
         /// <param name="appItem">设置后JS调用过来的appItem</param>
-        /// <param name="SetFinished">設定フラグ</param>
-        protected void SetSettingStatus(List<Appliction> applications, Appliction appItem, bool SetFinished)
+        /// <param name="settingStatus">設定フラグ</param>
+        protected void SetSettingStatus(List<Appliction> applications, Appliction appItem, bool settingStatus)
         {
-            LogFile.WriteLog(String.Format("{0} SettingStatus to {1}", appItem.itemid, SetFinished));
+            LogFile.WriteLog(String.Format("{0} SettingStatus to {1}", appItem.itemid, settingStatus));
             foreach (Appliction tempItem in applications)
             {
                 // Items are matched by display title, so every item sharing the title gets the
                 // same status.
                 if (tempItem.ApplictionData.Title == appItem.ApplictionData.Title)
                 {
-                    tempItem.SettingStatus = SetFinished;
+                    tempItem.SettingStatus = settingStatus;
                 }
             }
         }
@@ -974,32 +974,32 @@ namespace UWPHelper
         /// 静默安装后返回回来的应用状态
         /// </summary>
         /// <param name="appItem">app项目</param>
-        /// <param name="RectCode">退出码</param>
-        /// <param name="categoryItem">카테고리</param>
+        /// <param name="resultCode">退出码</param>
+        /// <param name="categoryItem">カテゴリ</param>
         /// <returns></returns>
-        private List<string> ApplyOccasionDispatcher(Appliction appItem, int RectCode, Category categoryItem)
+        private List<string> ApplyOccasionDispatcher(Appliction appItem, int resultCode, Category categoryItem)
         {
             /// 本地如果设置过第一条Message不为空，下面就需要插入第一条Setup success! Start Window Update Msg
             List<string> appSettingMsg = new List<string>();
             // 执行设置后的相关事件(Dispatcher.CurrentDispatcher确保同一个Thread)
             Dispatcher.CurrentDispatcher.Invoke(() =>
             {
-                if (RectCode != (int)ErrorCode.NOERR)
+                if (resultCode != (int)ErrorCode.NOERR)
                 {
                     // 设置失败状态
                     this.SetSettingStatus(categoryItem.Applications, appItem, true);
                     // 1. APNAVI
                     // 以下itemid = APNAVI, Flash, AppBundler, IBConnect, LAVIEVoice, 需要显示Infomation Prompt 
-                    ApplyOccasion_APNAVI_IBCONNECT_LAVIEVOICE(appItem, RectCode, ref appSettingMsg);
+                    ApplyOccasion_APNAVI_IBCONNECT_LAVIEVOICE(appItem, resultCode, ref appSettingMsg);
 
                     // 2. APInstall
-                    ApplyOccasion_APINST(appItem, RectCode, ref appSettingMsg);
+                    ApplyOccasion_APINST(appItem, resultCode, ref appSettingMsg);
 
                     // 3. 121_Ware,PhotoPlan,AI_Setting,LAVIEUnite
-                    ApplyOccasion_IsEdgeOpenApp(appItem, RectCode, ref appSettingMsg);
+                    ApplyOccasion_IsEdgeOpenApp(appItem, resultCode, ref appSettingMsg);
 
                     // 4. else
-                    ApplyOccasion_else(appItem, RectCode, ref appSettingMsg);
+                    ApplyOccasion_else(appItem, resultCode, ref appSettingMsg);
                 }
                 else
                 {
@@ -1008,7 +1008,7 @@ namespace UWPHelper
                     if (!string.IsNullOrEmpty(appItem.ApplictionData.SetDatas.Message))
                     {
                         string szMsg = string.Empty;
-                        // 当appItem.ApplictionData.SetDatas.Message的Message不为空时，相关防护处理，возможно JSON文件未定义preseterrmsg_content preseterrmsg_content的默认值true（什么都不做）
+                        // 当appItem.ApplictionData.SetDatas.Message的Message不为空时，相关防护处理，可能JSON文件未定义preseterrmsg_content preseterrmsg_content的默认值true（什么都不做）
                         szMsg = ModifyAppMessages(appItem.ApplictionData.SetDatas.Message);
                         appSettingMsg.Add(szMsg);
                     }
@@ -1022,11 +1022,11 @@ namespace UWPHelper
         /// 针对调用DP中的指定的App的Error信息汇总.注：Apli_APNAVI，Ib_Connect，Flash，AppBundler，Voice这几个调用APNAVI，
         /// </summary>
         /// <param name="appItem">app项目</param>
-        /// <param name="RectCode">退出码</param>
+        /// <param name="resultCode">退出码</param>
         /// <param name="appSettingMsg">応答メッセージ</param>
-        private void ApplyOccasion_APNAVI_IBCONNECT_LAVIEVOICE(Appliction appItem, int RectCode, ref List<string> appSettingMsg)
+        private void ApplyOccasion_APNAVI_IBCONNECT_LAVIEVOICE(Appliction appItem, int resultCode, ref List<string> appSettingMsg)
         {
-            if (RectCode == (int)ErrorCode.NOERR || appItem == null)
+            if (resultCode == (int)ErrorCode.NOERR || appItem == null)
             {
                 return;
             }
@@ -1034,7 +1034,7 @@ namespace UWPHelper
             if (appItem.itemid == 1 || appItem.itemid == 2 || appItem.itemid == 8 || appItem.itemid == 13 || appItem.itemid == 14)
             {
                 // 不可用终端(PCがシステムに設定されていない。再実行してください。)
-                if (RectCode == (int)ErrorCode.NOSETUP)
+                if (resultCode == (int)ErrorCode.NOSETUP)
                 {
                     appSettingMsg.Add(appItem.ApplictionData.SetDatas.preseterrmsg_content);
                 }
@@ -1049,11 +1049,11 @@ namespace UWPHelper
         /// 针对DP中的指定的App的Error信息汇总,注：APInstall 3
         /// </summary>
         /// <param name="appItem">app项目</param>
-        /// <param name="RectCode">退出码</param>
+        /// <param name="resultCode">退出码</param>
         /// <param name="appSettingMsg">応答メッセージ</param>
-        private void ApplyOccasion_APINST(Appliction appItem, int RectCode, ref List<string> appSettingMsg)
+        private void ApplyOccasion_APINST(Appliction appItem, int resultCode, ref List<string> appSettingMsg)
         {
-            if (RectCode == (int)ErrorCode.NOERR || appItem == null)
+            if (resultCode == (int)ErrorCode.NOERR || appItem == null)
             {
                 return;
             }
@@ -1068,11 +1068,11 @@ namespace UWPHelper
                     if (!keyValuePair.Value.isinstalled)
                     {
                         // The result code is a bit mask over apps not yet installed, in appList
-                        // order. Bit n set means the nth such app failed. For example, RectCode 5
+                        // order. Bit n set means the nth such app failed. For example, resultCode 5
                         // (binary 101) marks the first and third as failed.
-                        int IsSuccessFlag = (int)Math.Pow(2, tempCount);
+                        int appBit = (int)Math.Pow(2, tempCount);
                         // install failed
-                        if ((RectCode & IsSuccessFlag) > 0)
+                        if ((resultCode & appBit) > 0)
                         {
                             string szMsg = appItem.ApplictionData.SetDatas.failedmsg;
                             // failedmsg or Message must not be null for APInstall, because Replace
@@ -1081,7 +1081,7 @@ namespace UWPHelper
                             appSettingMsg.Add(szMsg);
                         }
                         // install succeed
-                        if ((RectCode & IsSuccessFlag) == 0)
+                        if ((resultCode & appBit) == 0)
                         {
                             string szMsg = appItem.ApplictionData.SetDatas.Message;
                             szMsg = szMsg.Replace("%APNAME%", keyValuePair.Value.apname);
@@ -1097,18 +1097,18 @@ namespace UWPHelper
         /// 针对DP中的指定的App的Error信息汇总,注：121_Ware,AI_Setting,LAVIEUnite不存在
         /// </summary>
         /// <param name="appItem">app項目</param>
-        /// <param name="RectCode">退出码</param>
+        /// <param name="resultCode">退出码</param>
         /// <param name="appSettingMsg">応答メッセージ</param>
-        private void ApplyOccasion_IsEdgeOpenApp(Appliction appItem, int RectCode, ref List<string> appSettingMsg)
+        private void ApplyOccasion_IsEdgeOpenApp(Appliction appItem, int resultCode, ref List<string> appSettingMsg)
         {
-            if (RectCode == (int)ErrorCode.NOERR || appItem == null)
+            if (resultCode == (int)ErrorCode.NOERR || appItem == null)
             {
                 return;
             }
             if (ApplicationAction.IsEdgeOpenApp(appItem.itemid))
             {
                 // 121_Ware アプリの描画初期化ができません。 再実行してください。
-                if (RectCode == (int)ErrorCode.USUAL)
+                if (resultCode == (int)ErrorCode.USUAL)
                 {
                     appSettingMsg.Add(appItem.ApplictionData.SetDatas.preseterrmsg_content);
                 }
@@ -1123,11 +1123,11 @@ namespace UWPHelper
         /// 4.else,除了1,2,3,8,13,14,121_Ware,AI_Setting,LAVIEUnite
         /// </summary>
         /// <param name="appItem">app項目</param>
-        /// <param name="RectCode">退出码</param>
+        /// <param name="resultCode">退出码</param>
         /// <param name="appSettingMsg">応答メッセージ</param>
-        private void ApplyOccasion_else(Appliction appItem, int RectCode, ref List<string> appSettingMsg)
+        private void ApplyOccasion_else(Appliction appItem, int resultCode, ref List<string> appSettingMsg)
         {
-            if (RectCode == (int)ErrorCode.NOERR || appItem == null)
+            if (resultCode == (int)ErrorCode.NOERR || appItem == null)
             {
                 return;
             }
